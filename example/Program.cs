@@ -38,16 +38,22 @@ namespace InciteWar.Example
             return starter;
         }
 
+        // The player's or the lord's lines at the token whose condition holds.
+        private static IEnumerable<ConversationLine> Holding(CampaignGameStarter starter, string token, bool isPlayer)
+        {
+            return starter.Lines.Where(line => line.IsPlayer == isPlayer && line.InputToken == token && (line.Condition?.Invoke() ?? true));
+        }
+
         public static List<ConversationLine> Options(CampaignGameStarter starter, string token)
         {
-            return starter.Lines.Where(line => line.IsPlayer && line.InputToken == token && (line.Condition?.Invoke() ?? true)).ToList();
+            return Holding(starter, token, true).ToList();
         }
 
         // Runs the chosen player line's consequence and gives the lord's reply.
         public static ConversationLine Choose(CampaignGameStarter starter, ConversationLine chosen)
         {
             chosen.Consequence?.Invoke();
-            return starter.Lines.First(line => !line.IsPlayer && line.InputToken == chosen.OutputToken && (line.Condition?.Invoke() ?? true));
+            return Holding(starter, chosen.OutputToken, false).First();
         }
 
         public static void Main(string[] args)
