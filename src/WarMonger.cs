@@ -13,8 +13,8 @@ namespace InciteWar
         protected override void OnGameStart(Game game, IGameStarter gameStarter)
         {
             base.BeginGameStart(game);
-            CampaignGameStarter campaignGameStarter = (CampaignGameStarter)gameStarter;
-            campaignGameStarter.AddBehavior(new warworker());
+            CampaignGameStarter campaignGameStarter = gameStarter as CampaignGameStarter;
+            campaignGameStarter?.AddBehavior(new warworker());
 
         }
 

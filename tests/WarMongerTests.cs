@@ -1,12 +1,16 @@
 using System.Linq;
+using System.Reflection;
 using InciteWar;
 using InciteWar.Example;
 using TaleWorlds.CampaignSystem;
+using TaleWorlds.Core;
 using Xunit;
 
 public class WarMongerTests
 {
     private const string List = "player_ask_incite_war_listoptions";
+
+    private class BattleStarter : IGameStarter { }
 
     private static CampaignGameStarter StartInciting(params string[] world)
     {
@@ -43,6 +47,9 @@ public class WarMongerTests
     [Fact]
     public void OnlyValidTargetsAreOffered()
     {
+        // A custom battle's starter is not a campaign's: the module adds nothing and the game starts.
+        typeof(WarMonger).GetMethod("OnGameStart", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(new WarMonger(), new object[] { new Game(), new BattleStarter() });
         Assert.Empty(Program.Options(Program.Start(new[] { "-", "North=Aldric=5" }), "hero_main_options"));
 
         CampaignGameStarter starter = StartInciting("North=Aldric=5", "East=Boris=-10", "West=Cara=0");
