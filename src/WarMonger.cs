@@ -55,12 +55,11 @@ namespace InciteWar
                 },
                 null,
                 100, null);
-            var foo = TaleWorlds.CampaignSystem.Kingdom.All;
 
             int fi = 0;
             // The list is built once at session launch, so kingdoms that appear later get no line
             // of their own.
-            foreach (Kingdom kingdom in foo)
+            foreach (Kingdom kingdom in Kingdom.All)
             {
                 starter.AddPlayerLine("player_is_inciting_war_" + fi++, "player_ask_incite_war_listoptions", "player_is_inciting_war3", "{=5a0NhbOA}" + kingdom.Name + " led by " + kingdom.Leader.Name + " (" + kingdom.Leader.GetRelationWithPlayer() + ")",
                 delegate {
