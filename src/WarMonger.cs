@@ -102,15 +102,15 @@ namespace InciteWar
 
         public void conversation_player_is_asking_to_incitewar_on_faction(string kingdom)
         {
-            var protectedFactions = Helpers.FactionHelper.GetPossibleKingdomsToDeclareWar(Hero.MainHero.Clan.Kingdom);
+            var possibleTargets = Helpers.FactionHelper.GetPossibleKingdomsToDeclareWar(Hero.MainHero.Clan.Kingdom);
             // The failure text is set first and replaced only on a match, so the confirmation
             // reports failure when the kingdom is no longer a valid target.
             MBTextManager.SetTextVariable("FACTION", "... hrm, I wasn't able to declare war on " + kingdom, false);
-            foreach (var factionp in protectedFactions)
+            foreach (var target in possibleTargets)
             {
-                if (factionp.Name.ToString() == kingdom)
+                if (target.Name.ToString() == kingdom)
                 {
-                    DeclareWarAction.Apply(Hero.MainHero.MapFaction, factionp); //this line is the one which declares war
+                    DeclareWarAction.Apply(Hero.MainHero.MapFaction, target); //this line is the one which declares war
                     MBTextManager.SetTextVariable("FACTION", kingdom, false);
                     break;
                 }
@@ -120,20 +120,20 @@ namespace InciteWar
 
         public void conversation_player_is_asking_to_incitewar_on_everyone()
         {
-            var protectedFactions = Helpers.FactionHelper.GetPossibleKingdomsToDeclareWar(Hero.MainHero.Clan.Kingdom);
-            foreach (var factionp in protectedFactions)
+            var possibleTargets = Helpers.FactionHelper.GetPossibleKingdomsToDeclareWar(Hero.MainHero.Clan.Kingdom);
+            foreach (var target in possibleTargets)
             {
-                DeclareWarAction.Apply(Hero.MainHero.MapFaction, factionp); //this line is the one which declares war
+                DeclareWarAction.Apply(Hero.MainHero.MapFaction, target); //this line is the one which declares war
             }
             MBTextManager.SetTextVariable("FACTION", "... Everyone?  Really!? Madness!", false);
         }
 
         public bool conversation_player_is_asking_to_incitewar_check(string kingdom)
         {
-            var protectedFactions = Helpers.FactionHelper.GetPossibleKingdomsToDeclareWar(Hero.MainHero.Clan.Kingdom);
-            foreach (var factionp in protectedFactions)
+            var possibleTargets = Helpers.FactionHelper.GetPossibleKingdomsToDeclareWar(Hero.MainHero.Clan.Kingdom);
+            foreach (var target in possibleTargets)
             {
-                if (factionp.Name.ToString() == kingdom)
+                if (target.Name.ToString() == kingdom)
                 {
                     return true;
                 }
