@@ -163,7 +163,7 @@ namespace InciteWar
                 // Opens the file named after the assembly path with ".config" appended.
                 config = ConfigurationManager.OpenExeConfiguration(path);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
